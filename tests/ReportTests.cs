@@ -10,6 +10,7 @@ using Xunit;
 // Real GETs to the site that start.sh serves, reading the rows of tests/seed.sql.
 public class ReportTests
 {
+    private const string Rows = "ADD|G1|user1|101|Margin|NSE|\r\nDEL|G2|user2|102|Exposure|BSE|";
     private const string Query = "DBIP=127.0.0.1&DBName=crp&DBUID=crp&DBPWD=crp-pass";
     private static readonly string Src = Path.Combine(AppContext.BaseDirectory, "../../../../src/");
     private static readonly HttpClient Client = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:8080/") };
@@ -18,7 +19,7 @@ public class ReportTests
 
     [Fact]
     public void PlainQueryWritesTheRowsWithDefaultSeparators() =>
-        Assert.Equal("ADD|G1|user1|101|Margin|NSE|\r\nDEL|G2|user2|102|Exposure|BSE|", Get(Query));
+        Assert.Equal(Rows, Get(Query));
 
     [Fact]
     public void Base64QueryTakesCustomSeparators() =>
@@ -33,7 +34,7 @@ public class ReportTests
         byte[] hash = MD5.HashData(Encoding.UTF8.GetBytes(key));
         tdes.Key = [.. hash, .. hash[..8]]; // the two-key form of that MD5 key, which OpenSSL takes only at full length
         string enct = Convert.ToBase64String(tdes.EncryptEcb(Encoding.UTF8.GetBytes(Query), PaddingMode.PKCS7));
-        Assert.Equal("ADD|G1|user1|101|Margin|NSE|\r\nDEL|G2|user2|102|Exposure|BSE|", Get("type=2&enct=" + Uri.EscapeDataString(enct)));
+        Assert.Equal(Rows, Get("type=2&enct=" + Uri.EscapeDataString(enct)));
     }
 
     [Fact]
