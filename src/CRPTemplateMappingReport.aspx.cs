@@ -107,11 +107,11 @@ public partial class FrontEnd_CRPTemplateMappingReport : System.Web.UI.Page, IRe
                 }
                 if (nvQS["colsep"] != null)
                 {
-                    colsep = nvQS["colsep"].Trim();
+                    colsep = nvQS["colsep"];
                 }
                 if (nvQS["rowsep"] != null)
                 {
-                    rowsep = nvQS["rowsep"].Trim();
+                    rowsep = nvQS["rowsep"];
                 }
                 var columns = colSeq.Trim().Split('|');
                 if (columns.Length > 1)
@@ -151,11 +151,14 @@ public partial class FrontEnd_CRPTemplateMappingReport : System.Web.UI.Page, IRe
                 else
                 {
                     strRes = "No record found";
+                    Page.Response.Write(strRes);
                 }
             }
             catch (Exception ex)
             {
                 FT.LogWriter.WriteLog("CRPTemplateMappingReport.aspx", "Page_Load", ex.ToString(), "FE");
+                Page.Response.StatusCode = 500;
+                return false;
             }
         }
         return true;

@@ -18,8 +18,11 @@ public class ReportTests
     private static string Get(string query) => Client.GetStringAsync("CRPTemplateMappingReport.aspx?" + query).Result;
 
     [Fact]
-    public void PlainQueryWritesTheRowsWithDefaultSeparators() =>
+    public void PlainQueryWritesTheRowsWithDefaultSeparators()
+    {
         Assert.Equal(Rows, Get(Query));
+        Assert.Equal(Rows.Replace("|", "\t").Replace("\r\n", "\n"), Get(Query + "&colsep=%09&rowsep=%0A"));
+    }
 
     [Fact]
     public void Base64QueryTakesCustomSeparators() =>
@@ -38,11 +41,13 @@ public class ReportTests
     }
 
     [Fact]
-    public void WrongPasswordGivesAnEmptyBodyAndLogsTheExceptionWithThePasswordMasked()
+    public void WrongPasswordGivesAnEmpty500AndLogsTheExceptionWithThePasswordMasked()
     {
         string log = Src + "Logs/Log.txt";
         int before = File.Exists(log) ? File.ReadAllText(log).Length : 0;
-        Assert.Equal("", Get("DBIP=127.0.0.1&DBName=crp&DBUID=crp&DBPWD=wrong-pass"));
+        HttpResponseMessage response = Client.GetAsync("CRPTemplateMappingReport.aspx?DBIP=127.0.0.1&DBName=crp&DBUID=crp&DBPWD=wrong-pass").Result;
+        Assert.Equal(500, (int)response.StatusCode);
+        Assert.Equal("", response.Content.ReadAsStringAsync().Result);
         string written = File.ReadAllText(log).Substring(before);
         Assert.Contains("DBPWD=****", written);
         Assert.Contains("| FE | CRPTemplateMappingReport.aspx | Page_Load | MySqlConnector.MySqlException", written);
