@@ -42,12 +42,12 @@ public partial class FrontEnd_CRPTemplateMappingReport : System.Web.UI.Page, IRe
         {
             try
             {
-                string actionType = Convert.ToString(Request.QueryString["type"]);
+                string actionType = Request.QueryString["type"];
                 if (actionType == "1" || actionType == "2")
                 {
                     if (Request.QueryString["enct"] != null)
                     {
-                        string encryqString = Convert.ToString(Request.QueryString["enct"]);
+                        string encryqString = Request.QueryString["enct"];
                         if (actionType == "1")
                         {
                             string decryQString = string.Empty;
@@ -118,7 +118,7 @@ public partial class FrontEnd_CRPTemplateMappingReport : System.Web.UI.Page, IRe
                 {
                     for (int i = 0; i < columns.Length; i++)
                     {
-                        dtNew.Columns.Add(columns[i].Trim().ToString());
+                        dtNew.Columns.Add(columns[i].Trim());
                     }
                 }
 
@@ -140,11 +140,11 @@ public partial class FrontEnd_CRPTemplateMappingReport : System.Web.UI.Page, IRe
 
                         for (int a = 0; a < columns.Length; a++)
                         {
-                            dtNew.Rows[i][columns[a].Trim().ToString()] = result.Tables[0].Rows[i][columns[a].Trim().ToString()];
+                            dtNew.Rows[i][columns[a].Trim()] = result.Tables[0].Rows[i][columns[a].Trim()];
                         }
                     }
 
-                    strRes = ProcessDataTable(dtNew, Convert.ToString(colsep), Convert.ToString(rowsep));
+                    strRes = ProcessDataTable(dtNew, colsep, rowsep);
                     Page.Response.Write(strRes);
                     return true;
                 }
